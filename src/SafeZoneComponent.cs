@@ -29,10 +29,10 @@ public class SafeZoneComponent : DrawableGameComponent
         int height = GraphicsDevice.Viewport.Height;
 
         safeZoneTexture = new Texture2D(GraphicsDevice, width, height,
-                                   0, TextureUsage.None, SurfaceFormat.Color);
+                                   false, SurfaceFormat.Color);
 
         failZoneTexture = new Texture2D(GraphicsDevice, width, height,
-                                   0, TextureUsage.None, SurfaceFormat.Color);
+                                   false, SurfaceFormat.Color);
 
         Color[] safeData = new Color[width * height];
         Color[] failData = new Color[width * height];
@@ -52,11 +52,11 @@ public class SafeZoneComponent : DrawableGameComponent
                 // Inside the 80% rectangle is clear, the band between 80% and 90% is translucent
                 // yellow, and everything else is left clear here because the red texture covers
                 // it.
-                safeData[index] = safe.Contains(row, col) ? Color.TransparentWhite :
-                    fail.Contains(row, col) ? new Color(255, 255, 0, 150) : Color.TransparentWhite;
+                safeData[index] = safe.Contains(row, col) ? Color.Transparent :
+                    fail.Contains(row, col) ? new Color(255, 255, 0, 150) : Color.Transparent;
                 // Everything outside the 90% rectangle is translucent red; with alpha 150 of 255
                 // the game shows through both overlays.
-                failData[index] = fail.Contains(row, col) ? Color.TransparentWhite : new Color(255, 0, 0, 150);
+                failData[index] = fail.Contains(row, col) ? Color.Transparent : new Color(255, 0, 0, 150);
             }
         }
 
@@ -70,7 +70,7 @@ public class SafeZoneComponent : DrawableGameComponent
     {
         // Alpha blending is needed for the translucent highlight colours to show over the scene
         // drawn earlier.
-        spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         // The safe texture is drawn first and the fail texture over it; their opaque regions do
         // not overlap, so the order only matters if the bands change.
         spriteBatch.Draw(safeZoneTexture, Vector2.Zero, Color.White);

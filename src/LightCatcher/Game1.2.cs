@@ -441,7 +441,7 @@ namespace LightCatcher
             if (gamestate == prevgamestate)
             {
                 graphics.GraphicsDevice.Clear(Color.Black);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 if (gamestate == gs.GAME || gamestate == gs.PAUSED || gamestate == gs.COOPWIN)
                 {
@@ -516,13 +516,13 @@ namespace LightCatcher
 
                 // Particles go in their own additive batch, so overlapping lights brighten. They
                 // are drawn after the alpha-blended scene and before the overlay screens.
-                spriteBatch.Begin(SpriteBlendMode.Additive);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
                 DrawParticles();
 
                 spriteBatch.End();
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 // The high score and how-to-play screens draw the particles a second time with
                 // alpha blending. That puts the lights both under and over the table.

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -12,7 +13,9 @@ namespace LightCatcher
     [Serializable]
     public class HighScoreClass
     {
+        [XmlIgnore]
         public Texture2D gamerPic1; ///< Gamerpic loaded (at high scores screen) in Game1.cs
+        [XmlIgnore]
         public Texture2D gamerPic2; ///< Only used in 2-player mode; the second Gamerpic for two player high scores
         public String gamerTag1;    ///< The gamertag of player 1 when the high score was made
         public String gamerTag2;    ///< For 2-player scores, keep track of the second player's Gamertag

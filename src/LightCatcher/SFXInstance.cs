@@ -36,9 +36,10 @@ namespace LightCatcher
                 // Case: Empty instance.
                 if (instance[c] == null)
                 {
-                    // A null slot has never played, so it receives the instance that this first
-                    // SFX.Play call returns.
-                    instance[c] = SFX.Play();
+                    // A null slot has never played, so it receives a new instance of the SFX and
+                    // plays it.
+                    instance[c] = SFX.CreateInstance();
+                    instance[c].Play();
                     return true;
                 }
                 // Case: Stopped instance.
