@@ -1,0 +1,37 @@
+using System.IO;
+using Xunit;
+using static LightCatcher.Tests.GameFixture;
+
+namespace LightCatcher.Tests
+{
+    /// <summary>
+    /// One test a job, each driving the shared running game with the pads and leaving it on the
+    /// title screen. The class is split over several files, one per part of the game.
+    /// </summary>
+    [Collection("Game")]
+    [TestCaseOrderer("LightCatcher.Tests.QuitLastOrderer", "LightCatcher.Tests")]
+    public partial class GameTests
+    {
+        readonly GameFixture game;
+
+        public GameTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void StartOnThePressStartScreenOpensTheTitleAndStartUpWroteBothTables()
+        {
+            game.On(g => game.Set("gamestate", "GAMEINIT"));
+            game.Frames(2);
+            Assert.Equal("GAMEINIT", game.On(g => game.State));
+
+            game.Tap(Start);
+
+            Assert.Equal("TITLESCREEN", game.On(g => game.State));
+            game.Until(g => !game.Get<bool>("tryToGetDevice"));
+            Assert.True(File.Exists(Path.Combine(game.SaveFolder, "highscores1.sav")));
+            Assert.True(File.Exists(Path.Combine(game.SaveFolder, "highscores2.sav")));
+        }
+    }
+}
