@@ -37,7 +37,7 @@ namespace LightCatcher.Tests
 
         public Game1 Game;
         public readonly string SaveFolder;
-        public bool RunReturned;
+        public readonly ManualResetEventSlim Exited = new ManualResetEventSlim();
         readonly IntPtr[] pads = new IntPtr[2];
         readonly BlockingCollection<Func<Game1, bool>> steps = new BlockingCollection<Func<Game1, bool>>();
         readonly Thread thread;
@@ -64,7 +64,7 @@ namespace LightCatcher.Tests
                 Game.IsFixedTimeStep = false;
                 Game.Components.Add(new Driver(this));
                 Game.Run();
-                RunReturned = true;
+                Exited.Set();
                 Game.Dispose();
             }
             catch (Exception e)
@@ -199,13 +199,55 @@ namespace LightCatcher.Tests
         }
 
         /// <summary>
-        /// Brings the game to the title screen from the press-start screen.
+        /// Brings the game to the title screen from the press-start screen or the two-player menu.
         /// </summary>
         public void ToTitle()
         {
             if (On(g => State) == "GAMEINIT")
                 Tap(Start);
+            while (On(g => State) == "TWOPPLAYERMENU")
+                Tap(B);
             Until(g => State == "TITLESCREEN");
+            On(g => Get<Menu>("titleMenu").selectedItem = 0);
+        }
+
+        /// <summary>
+        /// Moves the title menu's highlight down count times with the d-pad and presses A.
+        /// </summary>
+        public void Choose(int downPresses)
+        {
+            ToTitle();
+            for (int i = 0; i < downPresses; i++)
+                Tap(DPadDown);
+            Tap(A);
+        }
+
+        /// <summary>
+        /// Moves one falling light onto the catcher, to be caught on the next frame.
+        /// </summary>
+        public void Feed(playerObj player)
+        {
+            foreach (obj_t light in Get<obj_t[]>("particleList"))
+            {
+                if (light.alive && light.dying != 1 && light.powerup == pu.NONE && !(light is wireParticle))
+                {
+                    light.pos = player.pos;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the clock of a round out: it reaches 0 on the next tick with these scores.
+        /// </summary>
+        public void EndRound(int score0, int score1 = 0)
+        {
+            On(g =>
+            {
+                Player(0).score = score0;
+                Player(1).score = score1;
+                Set("timeLeft", 1);
+            });
         }
 
         /// <summary>

@@ -33,5 +33,61 @@ namespace LightCatcher.Tests
             Assert.True(File.Exists(Path.Combine(game.SaveFolder, "highscores1.sav")));
             Assert.True(File.Exists(Path.Combine(game.SaveFolder, "highscores2.sav")));
         }
+
+        [Fact]
+        public void TitleMenuMovesAndSkipsTheHighScoresInTrialMode()
+        {
+            game.ToTitle();
+            Menu menu = game.On(g => game.Get<Menu>("titleMenu"));
+
+            game.Tap(DPadUp);
+            Assert.Equal(0, menu.selectedItem);
+            game.Tap(DPadDown);
+            game.Tap(DPadDown);
+            Assert.Equal(2, menu.selectedItem);
+            game.Tap(DPadDown);
+            Assert.Equal(4, menu.selectedItem);
+            game.Tap(DPadUp);
+            Assert.Equal(2, menu.selectedItem);
+
+            game.Paid(() =>
+            {
+                game.Tap(DPadDown);
+                Assert.Equal(3, menu.selectedItem);
+            });
+        }
+
+        [Fact]
+        public void HowToPlayOpensFromTheTitleAndReturns()
+        {
+            game.Choose(2);
+            Assert.Equal("HOWTOPLAY", game.On(g => game.State));
+            game.Frames(3);
+
+            game.Tap(B);
+
+            Assert.Equal("TITLESCREEN", game.On(g => game.State));
+        }
+
+        [Fact]
+        public void CreditsOpenWithXAndReturn()
+        {
+            game.ToTitle();
+            game.Tap(X);
+            Assert.Equal("CREDITS", game.On(g => game.State));
+            game.Frames(3);
+
+            game.Tap(A);
+
+            Assert.Equal("TITLESCREEN", game.On(g => game.State));
+        }
+
+        [Fact]
+        public void QuitOnTheTitleEndsTheGame()
+        {
+            game.Choose(4);
+
+            Assert.True(game.Exited.Wait(10000));
+        }
     }
 }
