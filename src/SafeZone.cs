@@ -19,8 +19,8 @@ public static class SafeZone
 
         // The offset is relative to 0,0, not the viewport's X and Y, so it only lines up for a
         // viewport that starts at the origin.
-        ret.X = (int)(edge * ret.Width);
-        ret.Y = (int)(edge * ret.Height);
+        ret.X = (int)System.Math.Round(edge * ret.Width);
+        ret.Y = (int)System.Math.Round(edge * ret.Height);
         ret.Width = (int)(percent * ret.Width);
         ret.Height = (int)(percent * ret.Height);
 

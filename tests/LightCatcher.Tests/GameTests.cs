@@ -1,4 +1,6 @@
 using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using static LightCatcher.Tests.GameFixture;
 
@@ -80,6 +82,32 @@ namespace LightCatcher.Tests
             game.Tap(A);
 
             Assert.Equal("TITLESCREEN", game.On(g => game.State));
+        }
+
+        [Fact]
+        public void TitleSafeOverlayDrawsYellowBetweenTheAreasAndRedOutside()
+        {
+            game.ToTitle();
+            SafeZoneComponent zone = game.On(g =>
+            {
+                SafeZoneComponent added = new SafeZoneComponent(g);
+                g.Components.Add(added);
+                return added;
+            });
+            game.Frames(3);
+            game.On(g =>
+            {
+                g.Components.Remove(zone);
+                Assert.Equal(new Rectangle(128, 72, 1024, 576), SafeZone.GetTitleSafeArea(g.GraphicsDevice, .8f));
+                Color[] safe = new Color[1280 * 720], fail = new Color[1280 * 720];
+                ((Texture2D)FieldOf(typeof(SafeZoneComponent), "safeZoneTexture").GetValue(zone)).GetData(safe);
+                ((Texture2D)FieldOf(typeof(SafeZoneComponent), "failZoneTexture").GetValue(zone)).GetData(fail);
+                Assert.Equal(new Color(255, 255, 0, 150), safe[100 * 1280 + 100]);
+                Assert.Equal(Color.Transparent, safe[360 * 1280 + 640]);
+                Assert.Equal(Color.Transparent, safe[10 * 1280 + 10]);
+                Assert.Equal(new Color(255, 0, 0, 150), fail[10 * 1280 + 10]);
+                Assert.Equal(Color.Transparent, fail[100 * 1280 + 100]);
+            });
         }
 
         [Fact]
