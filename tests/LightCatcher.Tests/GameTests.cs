@@ -1,6 +1,7 @@
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 using static LightCatcher.Tests.GameFixture;
 
@@ -27,6 +28,8 @@ namespace LightCatcher.Tests
             game.On(g => game.Set("gamestate", "GAMEINIT"));
             game.Frames(2);
             Assert.Equal("GAMEINIT", game.On(g => game.State));
+            Assert.Equal(new Rectangle(0, 0, 1280, 720), game.On(g => g.Window.ClientBounds with { X = 0, Y = 0 }));
+            Assert.Equal(MediaState.Playing, game.On(g => MediaPlayer.State));
 
             game.Tap(Start);
 
@@ -43,19 +46,23 @@ namespace LightCatcher.Tests
             Menu menu = game.On(g => game.Get<Menu>("titleMenu"));
 
             game.Tap(DPadUp);
-            Assert.Equal(0, menu.selectedItem);
+            Assert.Equal(0, game.On(g => menu.selectedItem));
             game.Tap(DPadDown);
             game.Tap(DPadDown);
-            Assert.Equal(2, menu.selectedItem);
+            Assert.Equal(2, game.On(g => menu.selectedItem));
             game.Tap(DPadDown);
-            Assert.Equal(4, menu.selectedItem);
+            Assert.Equal(4, game.On(g => menu.selectedItem));
             game.Tap(DPadUp);
-            Assert.Equal(2, menu.selectedItem);
+            Assert.Equal(2, game.On(g => menu.selectedItem));
 
             game.Paid(() =>
             {
                 game.Tap(DPadDown);
-                Assert.Equal(3, menu.selectedItem);
+                Assert.Equal(3, game.On(g => menu.selectedItem));
+                game.Tap(A);
+                Assert.Equal("HIGHSCORE", game.On(g => game.State));
+                game.Tap(Back);
+                Assert.Equal("TITLESCREEN", game.On(g => game.State));
             });
         }
 

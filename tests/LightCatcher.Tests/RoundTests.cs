@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework.Storage;
@@ -42,6 +43,26 @@ namespace LightCatcher.Tests
         }
 
         [Fact]
+        public void PowerupsFallEvery28TicksAndLastTenTicks()
+        {
+            game.Choose(0);
+            playerObj p = game.Player(0);
+            obj_t powerup = null;
+
+            game.On(g => game.Set("powerupSpawn", (byte)28));
+            game.Until(g => (powerup = game.Get<obj_t[]>("particleList").FirstOrDefault(o => o.alive && o.powerup != pu.NONE)) != null, 70);
+            Assert.Equal(0, game.On(g => game.Get<byte>("powerupSpawn")));
+
+            game.On(g => powerup.pos = p.pos);
+            game.Until(g => game.Get<pu>("powerupMode") == powerup.powerup, 5);
+            Assert.InRange(game.On(g => game.Get<byte>("powerupTimer")), 9, 10);
+            game.On(g => game.Set("powerupTimer", (byte)1));
+            game.Until(g => game.Get<pu>("powerupMode") == pu.NONE, 70);
+
+            QuitRound();
+        }
+
+        [Fact]
         public void PauseResumesAndReturnsToTheTitleDrivenByWhoPaused()
         {
             StartTwoPlayerGame(false, false);
@@ -69,8 +90,11 @@ namespace LightCatcher.Tests
         {
             game.Choose(0);
             playerObj p = game.Player(0);
+            game.Until(g => p.vibrationTimer == -1, 130);
 
             game.Until(g => { game.Feed(p); return p.vibrationTimer > 0; });
+            // No other light is caught while the rumble counts down.
+            game.On(g => Array.ForEach(game.Get<obj_t[]>("particleList"), light => light.alive = false));
             game.Until(g => p.vibrationTimer == -1, 12);
             game.Frames(5);
             Assert.Equal(-1, game.On(g => p.vibrationTimer));
