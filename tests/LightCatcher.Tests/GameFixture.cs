@@ -51,7 +51,8 @@ namespace LightCatcher.Tests
             SaveFolder = Path.Combine(data, "Light Catcher Data");
             thread = new Thread(RunGame) { IsBackground = true };
             thread.Start();
-            On(g => g.IsActive || true);
+            // Returns once the game runs its first frame.
+            On(g => { });
         }
 
         void RunGame()
@@ -108,9 +109,10 @@ namespace LightCatcher.Tests
                     done.Set();
                 return finished;
             });
+            DateTime deadline = DateTime.UtcNow.AddMinutes(2);
             while (!done.Wait(200))
-                if (!thread.IsAlive)
-                    throw new InvalidOperationException("The game stopped.", gameError);
+                if (!thread.IsAlive || DateTime.UtcNow > deadline)
+                    throw new InvalidOperationException("The game stopped or hung.", gameError);
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
