@@ -33,7 +33,7 @@ namespace LightCatcher.Tests
 
         public const int A = 0, B = 1, X = 2, Y = 3, Back = 4, Start = 6, LeftShoulder = 9, RightShoulder = 10;
         public const int DPadUp = 11, DPadDown = 12, DPadLeft = 13, DPadRight = 14;
-        public const int LeftX = 0, LeftY = 1;
+        public const int LeftX = 0;
 
         public Game1 Game;
         public readonly string SaveFolder;
@@ -159,7 +159,7 @@ namespace LightCatcher.Tests
         }
 
         /// <summary>
-        /// Sets a stick axis, -1 to 1 (SDL's Y grows downward).
+        /// Sets a stick axis, -1 to 1.
         /// </summary>
         public void Stick(int axis, float value, int pad = 0)
         {
