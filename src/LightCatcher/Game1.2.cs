@@ -403,8 +403,8 @@ namespace LightCatcher
 
             if (device != null)
             {
-                // Retrying stops only once the chosen device reports it is connected. A cancelled
-                // selection leaves device null, so the loop keeps asking.
+                // Retrying stops once the chosen device reports it is connected. A cancelled
+                // selection leaves device null and stops it in GetDevice.
                 if (device.IsConnected)
                 {
                     tryToGetDevice = false;
@@ -1149,8 +1149,8 @@ namespace LightCatcher
         }
 
         /// <summary>
-        /// This runs when the selector closes. If either save file is missing, the current tables
-        /// (the built-in defaults on first run) are written out straight away.
+        /// This runs when the selector closes. If either save file is missing or damaged, the current
+        /// tables (the built-in defaults on first run) are written out straight away.
         /// </summary>
         void GetDevice(IAsyncResult result)
         {
@@ -1161,6 +1161,11 @@ namespace LightCatcher
                 {
                     DoSaveGame(device);
                 }
+            }
+            // Cancelled: the game goes on without saving, and the selector is not reopened.
+            if (device == null)
+            {
+                tryToGetDevice = false;
             }
 
         }
@@ -1237,33 +1242,43 @@ namespace LightCatcher
             //Open container
             StorageContainer container = device.OpenContainer("Light Catcher Data");
             string filename;
-            FileStream stream;
+            FileStream stream = null;
             XmlSerializer xmlSer;
 
             filename = Path.Combine(container.Path, "highscores1.sav");
-            // Both files must exist, or loading returns false and the caller rewrites both.
+            // Both files must exist and read, or loading returns false and the caller rewrites both.
             if (!File.Exists(filename))
             {
                 container.Dispose();
                 return false;
             }
 
-            stream = File.Open(filename, FileMode.Open, FileAccess.Read);
-            xmlSer = new XmlSerializer(typeof(HighScoreListClass));
-            list = (HighScoreListClass)xmlSer.Deserialize(stream);
-            stream.Close();
-
-            filename = Path.Combine(container.Path, "highscores2.sav");
-            if (!File.Exists(filename))
+            try
             {
+                stream = File.Open(filename, FileMode.Open, FileAccess.Read);
+                xmlSer = new XmlSerializer(typeof(HighScoreListClass));
+                list = (HighScoreListClass)xmlSer.Deserialize(stream);
+                stream.Close();
+
+                filename = Path.Combine(container.Path, "highscores2.sav");
+                if (!File.Exists(filename))
+                {
+                    container.Dispose();
+                    return false;
+                }
+
+                stream = File.Open(filename, FileMode.Open, FileAccess.Read);
+                xmlSer = new XmlSerializer(typeof(HighScoreListClass));
+                list2c = (HighScoreListClass)xmlSer.Deserialize(stream);
+                stream.Close();
+            }
+            catch (InvalidOperationException)
+            {
+                // A damaged file fails the load as a missing one does.
+                stream.Close();
                 container.Dispose();
                 return false;
             }
-
-            stream = File.Open(filename, FileMode.Open, FileAccess.Read);
-            xmlSer = new XmlSerializer(typeof(HighScoreListClass));
-            list2c = (HighScoreListClass)xmlSer.Deserialize(stream);
-            stream.Close();
 
             container.Dispose();
 
@@ -2472,7 +2487,7 @@ namespace LightCatcher
             }
             //if player 2 press start pause to their menu
             else if ((players[1].gamepadState.Buttons.Start == ButtonState.Pressed && players[1].prevgamepadState.Buttons.Start == ButtonState.Released)
-                || players[1].gamepadState.IsConnected == false)
+                || twoplayer && players[1].gamepadState.IsConnected == false)
             {
                 gamestate = gs.PAUSED;
                 whoPaused = 1;
@@ -3033,6 +3048,7 @@ namespace LightCatcher
             {
                 p.alive = false;
             }
+            totScoreText = 0;
         }
 
         void DoHighScores()

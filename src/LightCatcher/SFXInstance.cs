@@ -46,8 +46,9 @@ namespace LightCatcher
                 if (instance[c].State == SoundState.Stopped)
                 {
                     // A stopped slot is reused in place rather than replaced, so the array never
-                    // grows past its size.
-                    instance[c].Resume();
+                    // grows past its size; Play starts it again, where Resume only continues a
+                    // paused sound.
+                    instance[c].Play();
                     return true;
                 }
             }

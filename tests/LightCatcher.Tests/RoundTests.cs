@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
 using static LightCatcher.Tests.GameFixture;
@@ -14,8 +17,21 @@ namespace LightCatcher.Tests
         [Fact]
         public void SinglePlayerRoundCatchesDrainsScoresAndEndsOnTheTarget()
         {
+            // The storage selector is closed with no device: it is not opened again, and the goal
+            // banner counts down undisturbed.
+            StorageDevice chosen = game.On(g => game.Get<StorageDevice>("device"));
+            game.On(g =>
+            {
+                game.Set("tryToGetDevice", true);
+                typeof(Game1).GetMethod("GetDevice", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(g, new object[] { Task.FromResult<StorageDevice>(null) });
+            });
             game.Choose(0);
             Assert.Equal("GAME", game.On(g => game.State));
+            game.Frames(20);
+            Assert.InRange(game.On(g => game.Get<byte>("introTimer")), 4, 5);
+            Assert.Null(game.On(g => game.Get<StorageDevice>("device")));
+            game.On(g => game.Set("device", chosen));
             playerObj p = game.Player(0);
             float start = game.On(g => p.pos.X);
 
@@ -65,6 +81,14 @@ namespace LightCatcher.Tests
         [Fact]
         public void PauseResumesAndReturnsToTheTitleDrivenByWhoPaused()
         {
+            // Alone, with no pad where the unused second player is polled, play goes on.
+            game.ToTitle();
+            game.On(g => game.Player(1).playerIndex = PlayerIndex.Three);
+            game.Choose(0);
+            game.Frames(5);
+            Assert.Equal("GAME", game.On(g => game.State));
+            QuitRound();
+
             StartTwoPlayerGame(false, false);
             Menu menu = game.On(g => game.Get<Menu>("pauseMenu"));
 
@@ -78,11 +102,15 @@ namespace LightCatcher.Tests
             game.Tap(A, 1);
             Assert.Equal("GAME", game.On(g => game.State));
 
+            // Score popups still on screen are let go with the round.
+            DrainTargets(game.Player(0));
+            game.Until(g => game.Get<byte>("totScoreText") > 0);
             game.Tap(Start);
             Assert.Equal("PAUSED", game.On(g => game.State));
             game.Tap(DPadDown);
             game.Tap(A);
             Assert.Equal("TITLESCREEN", game.On(g => game.State));
+            Assert.Equal(0, game.On(g => game.Get<byte>("totScoreText")));
         }
 
         [Fact]

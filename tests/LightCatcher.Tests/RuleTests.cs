@@ -182,9 +182,9 @@ namespace LightCatcher.Tests
         }
 
         [Fact]
-        public void LoadingWithATableFileMissingFailsAndKeepsTheTables()
+        public void LoadingWithATableFileMissingOrDamagedFailsAndKeepsTheTables()
         {
-            string second = Path.Combine(game.SaveFolder, "highscores2.sav");
+            string first = Path.Combine(game.SaveFolder, "highscores1.sav"), second = Path.Combine(game.SaveFolder, "highscores2.sav");
             game.On(g =>
             {
                 HighScoreListClass before = game.Get<HighScoreListClass>("highScoreList");
@@ -200,6 +200,18 @@ namespace LightCatcher.Tests
                 }
                 Assert.Same(before, game.Get<HighScoreListClass>("highScoreList"));
             });
+
+            // A damaged file fails the same way, and the start-up's load writes both tables again.
+            File.WriteAllText(first, "<HighScoreListClass><highScores>");
+            game.On(g => Assert.False(g.DoLoadGame(game.Get<StorageDevice>("device"))));
+            game.On(g =>
+            {
+                // As at start-up.
+                game.Set("device", null);
+                game.Set("tryToGetDevice", true);
+            });
+            game.Until(g => !game.Get<bool>("tryToGetDevice"));
+            Assert.True(game.On(g => g.DoLoadGame(game.Get<StorageDevice>("device"))));
         }
 
         [Fact]
