@@ -1202,27 +1202,39 @@ namespace LightCatcher
             //Open container
             StorageContainer container = device.OpenContainer("Light Catcher Data");
 
-            //Create FileStream
-            string filename = Path.Combine(container.Path, "highscores1.sav");
-            FileStream stream = File.Open(filename, FileMode.Create);
+            FileStream stream = null;
+            try
+            {
+                //Create FileStream
+                string filename = Path.Combine(container.Path, "highscores1.sav");
+                stream = File.Open(filename, FileMode.Create);
 
-            //Serialize settings object
-            XmlSerializer xmlSer = new XmlSerializer(typeof(HighScoreListClass));
-            xmlSer.Serialize(stream, list);
+                //Serialize settings object
+                XmlSerializer xmlSer = new XmlSerializer(typeof(HighScoreListClass));
+                xmlSer.Serialize(stream, list);
 
-            stream.Close();
+                stream.Close();
 
-            filename = Path.Combine(container.Path, "highscores2.sav");
-            stream = File.Open(filename, FileMode.Create);
+                filename = Path.Combine(container.Path, "highscores2.sav");
+                stream = File.Open(filename, FileMode.Create);
 
-            //Serialize settings object
-            XmlSerializer xmlSer2 = new XmlSerializer(typeof(HighScoreListClass));
-            xmlSer2.Serialize(stream, list2c);
+                //Serialize settings object
+                XmlSerializer xmlSer2 = new XmlSerializer(typeof(HighScoreListClass));
+                xmlSer2.Serialize(stream, list2c);
 
-            stream.Close();
+                stream.Close();
+            }
+            finally
+            {
+                // A failed write still releases the file and the container.
+                if (stream != null)
+                {
+                    stream.Close();
+                }
 
-            //Dispose of container
-            container.Dispose();
+                //Dispose of container
+                container.Dispose();
+            }
         }
 
         public bool DoLoadGame(StorageDevice device)
@@ -1711,7 +1723,7 @@ namespace LightCatcher
                     // from just above the wire centre and can never be caught.
                     if (gamestate == gs.P1WIN || gamestate == gs.P2WIN)
                     {
-                        particleList[i].velocity.Y = GRAVITY * RandomBetween(1, 5);
+                        particleList[i].velocity.Y = -GRAVITY * RandomBetween(1, 5);
                         particleList[i].scale = .1f;
                         particleList[i].pos.X = RandomBetween(608, 672);
                         particleList[i].dying = 1;
@@ -1758,7 +1770,7 @@ namespace LightCatcher
                         else
                         {
                             particleList[i].powerup = pu.HOTUP;
-                            color = new Color(new Vector4(1, 0, 0, 1));
+                            particleList[i].color = new Color(new Vector4(1, 0, 0, 1));
                             particleList[i].wild = 1;
                         }
 
