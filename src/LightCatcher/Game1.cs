@@ -2164,8 +2164,8 @@ namespace LightCatcher
             
 
             // Only the player who paused can drive the pause menu.
-            if (players[(int)whoPaused].gamepadState.ThumbSticks.Left.Y < -0.1f && !(players[(int)whoPaused].prevgamepadState.ThumbSticks.Left.Y < -0.1f)
-                || players[(int)whoPaused].gamepadState.DPad.Down == ButtonState.Pressed && !(players[(int)whoPaused].prevgamepadState.DPad.Down == ButtonState.Pressed))
+            if (players[whoPaused].gamepadState.ThumbSticks.Left.Y < -0.1f && !(players[whoPaused].prevgamepadState.ThumbSticks.Left.Y < -0.1f)
+                || players[whoPaused].gamepadState.DPad.Down == ButtonState.Pressed && !(players[whoPaused].prevgamepadState.DPad.Down == ButtonState.Pressed))
             {
 
                 if (pauseMenu.MoveSelectionDown())
@@ -2178,8 +2178,8 @@ namespace LightCatcher
                 }
 
             }
-            else if (players[(int)whoPaused].gamepadState.ThumbSticks.Left.Y > 0.1f && !(players[(int)whoPaused].prevgamepadState.ThumbSticks.Left.Y > 0.1f)
-                || players[(int)whoPaused].gamepadState.DPad.Up == ButtonState.Pressed && !(players[(int)whoPaused].prevgamepadState.DPad.Up == ButtonState.Pressed))
+            else if (players[whoPaused].gamepadState.ThumbSticks.Left.Y > 0.1f && !(players[whoPaused].prevgamepadState.ThumbSticks.Left.Y > 0.1f)
+                || players[whoPaused].gamepadState.DPad.Up == ButtonState.Pressed && !(players[whoPaused].prevgamepadState.DPad.Up == ButtonState.Pressed))
             {
 
                 if (pauseMenu.MoveSelectionUp())
@@ -2193,8 +2193,8 @@ namespace LightCatcher
 
             }
 
-            if ((players[(int)whoPaused].gamepadState.Buttons.A == ButtonState.Pressed && players[(int)whoPaused].prevgamepadState.Buttons.A == ButtonState.Released
-                || players[(int)whoPaused].gamepadState.Buttons.Start == ButtonState.Pressed && players[(int)whoPaused].prevgamepadState.Buttons.Start == ButtonState.Released))
+            if ((players[whoPaused].gamepadState.Buttons.A == ButtonState.Pressed && players[whoPaused].prevgamepadState.Buttons.A == ButtonState.Released
+                || players[whoPaused].gamepadState.Buttons.Start == ButtonState.Pressed && players[whoPaused].prevgamepadState.Buttons.Start == ButtonState.Released))
             {
 
                 switch (pauseMenu.selectedItem)
