@@ -940,30 +940,29 @@ namespace LightCatcher
 
 
 
-            // These flags are used as named. bothArrow is a new left press and leftArrow is a held
-            // left. rightArrow is a new right press, and left is a held right.
-            bool leftArrow = false;
-            bool rightArrow = false;
-            bool bothArrow = false;
-            bool left = false;
+            // A new press of left or right is told apart from one held since an earlier frame.
+            bool leftHeld = false;
+            bool rightPressed = false;
+            bool leftPressed = false;
+            bool rightHeld = false;
 
             if (players[0].gamepadState.ThumbSticks.Left.X < -0.5f && !(players[0].prevgamepadState.ThumbSticks.Left.X < -0.5f)
                 || players[0].gamepadState.DPad.Left == ButtonState.Pressed && !(players[0].prevgamepadState.DPad.Left == ButtonState.Pressed))
             {
-                bothArrow = true;
+                leftPressed = true;
             }
             else if (players[0].gamepadState.ThumbSticks.Left.X < -0.5f || players[0].gamepadState.DPad.Left == ButtonState.Pressed)
             {
-                leftArrow = true;
+                leftHeld = true;
             }
             else if (players[0].gamepadState.ThumbSticks.Left.X > 0.5f && !(players[0].prevgamepadState.ThumbSticks.Left.X > 0.5f)
                 || players[0].gamepadState.DPad.Right == ButtonState.Pressed && !(players[0].prevgamepadState.DPad.Right == ButtonState.Pressed))
             {
-                rightArrow = true;
+                rightPressed = true;
             }
             else if (players[0].gamepadState.ThumbSticks.Left.X > 0.5f || players[0].gamepadState.DPad.Right == ButtonState.Pressed)
             {
-                left = true;
+                rightHeld = true;
             }
 
 
@@ -974,7 +973,7 @@ namespace LightCatcher
                 //VS POINT MODE CHANGE LIMIT
                 if (twoPlayerMenu.selectedItem == 2)
                 {
-                    if (left == true)
+                    if (rightHeld == true)
                     {
                         // Point limit moves in steps of 1000 within 2000 to 800000. Reaching
                         // either end plays the refusal beep and clamps.
@@ -990,7 +989,7 @@ namespace LightCatcher
                             vsPointLimit = 800000;
                         }
                     }
-                    else if (leftArrow == true)
+                    else if (leftHeld == true)
                     {
                         vsPointLimit -= 1000;
 
@@ -1008,7 +1007,7 @@ namespace LightCatcher
                 //VS Time mode change limit
                 else if (twoPlayerMenu.selectedItem == 3)
                 {
-                    if (left == true)
+                    if (rightHeld == true)
                     {
                         // Time limit moves in steps of 10 seconds within 50 to 900.
                         vsTimeLimit += 10;
@@ -1023,7 +1022,7 @@ namespace LightCatcher
                             vsTimeLimit = 900;
                         }
                     }
-                    else if (leftArrow == true)
+                    else if (leftHeld == true)
                     {
                         vsTimeLimit -= 10;
 
@@ -1041,17 +1040,17 @@ namespace LightCatcher
                 }
             }
 
-            ToggleMenu mee;
+            ToggleMenu toggleItem;
 
             //CHANGE TO VS OR COOP
             if (twoPlayerMenu.menuItems[twoPlayerMenu.selectedItem] is ToggleMenu)
             {
 
-                mee = (ToggleMenu)twoPlayerMenu.menuItems[twoPlayerMenu.selectedItem];
+                toggleItem = (ToggleMenu)twoPlayerMenu.menuItems[twoPlayerMenu.selectedItem];
 
                 // Toggles change only on a new left or right press. In trial mode they stay on
                 // coop and the refusal beep plays.
-                if (bothArrow == true || rightArrow == true)
+                if (leftPressed == true || rightPressed == true)
                 {
                     if (Guide.IsTrialMode)
                     {
@@ -1059,7 +1058,7 @@ namespace LightCatcher
                     }
                     else
                     {
-                        mee.DoToggle();
+                        toggleItem.DoToggle();
                         SFXMenuBeep.Play();
                     }
 
@@ -1067,15 +1066,15 @@ namespace LightCatcher
 
                 // With coop selected, the mode and limit rows are hidden. Coop always uses the
                 // fixed coop time.
-                if (mee == twoPlayerMenu.menuItems[0])
+                if (toggleItem == twoPlayerMenu.menuItems[0])
                 {
-                    twoPlayerMenu.menuItems[1].alive = twoPlayerMenu.menuItems[2].alive = twoPlayerMenu.menuItems[3].alive = !mee.toggle;
+                    twoPlayerMenu.menuItems[1].alive = twoPlayerMenu.menuItems[2].alive = twoPlayerMenu.menuItems[3].alive = !toggleItem.toggle;
                 }
-                else if (mee == twoPlayerMenu.menuItems[1])
+                else if (toggleItem == twoPlayerMenu.menuItems[1])
                 {
                     // Items 2 and 3 share a screen position. Time mode shows the time limit row
                     // and point mode shows the point limit row, and the other is disabled.
-                    if (mee.toggle)
+                    if (toggleItem.toggle)
                     {
                         twoPlayerMenu.menuItems[3].alive = true;
                         twoPlayerMenu.menuItems[3].disabled = false;
@@ -1097,15 +1096,15 @@ namespace LightCatcher
                 && twoPlayerMenu.selectedItem == 4)
             {
 
-                ToggleMenu[] told = new ToggleMenu[2];
-                told[0] = (ToggleMenu)twoPlayerMenu.menuItems[0];
-                told[1] = (ToggleMenu)twoPlayerMenu.menuItems[1];
+                ToggleMenu[] toggleItems = new ToggleMenu[2];
+                toggleItems[0] = (ToggleMenu)twoPlayerMenu.menuItems[0];
+                toggleItems[1] = (ToggleMenu)twoPlayerMenu.menuItems[1];
 
-                if (told[0].toggle == true)
+                if (toggleItems[0].toggle == true)
                 {
                     StartNewGame(gt.COOPTIME, true);
                 }
-                else if (told[1].toggle == true)
+                else if (toggleItems[1].toggle == true)
                 {
                     StartNewGame(gt.VSTIME, true);
                 }
@@ -1116,7 +1115,7 @@ namespace LightCatcher
 
                 // After a game starts the menu resets to coop with its rows hidden, so returning
                 // from a match starts from the default again.
-                told[0].toggle = told[1].toggle = true;
+                toggleItems[0].toggle = toggleItems[1].toggle = true;
                 twoPlayerMenu.menuItems[2].disabled = true;
                 twoPlayerMenu.menuItems[2].alive = false;
                 twoPlayerMenu.menuItems[3].disabled = false;
