@@ -93,7 +93,7 @@ namespace LightCatcher
         Texture2D titleBoxTex;
 
         //Initialize the randomizer
-        Random r = new Random();
+        Random random = new Random();
 
         //Initialize all the points on the wires
         Vector2 RED_TARG_LEFT = new Vector2(84, 570);
@@ -1618,9 +1618,9 @@ namespace LightCatcher
 
                 // Bricks and the lamp are recreated for each new game, so no colour or index
                 // carries over from the last match.
-                p.bricks[0] = new obj_t(brickTex[0]);
-                p.bricks[1] = new obj_t(brickTex[1]);
-                p.bricks[2] = new obj_t(brickTex[2]);
+                p.bricks[0] = new obj_t(brickTex[DRK]);
+                p.bricks[1] = new obj_t(brickTex[DIM]);
+                p.bricks[2] = new obj_t(brickTex[BRT]);
                 p.lamp = new obj_t(lampTex);
 
                 p.bricks[0].alive = p.bricks[1].alive = p.bricks[2].alive = false;
@@ -2104,7 +2104,7 @@ namespace LightCatcher
 
         float RandomBetween(float min, float max)
         {
-            return min + (float)r.NextDouble() * (max - min);
+            return min + (float)random.NextDouble() * (max - min);
         }
 
 
