@@ -2638,35 +2638,25 @@ namespace LightCatcher
                 else if (gametype == gt.VSTIME)
                 {
 
-                    // One of the three branches always runs, so did is always true here and the
-                    // fade always starts.
-                    bool did = false;
-
                     if (players[0].score > players[1].score)
                     {
                         gamestate = gs.P1WIN;
-                        did = true;
                     }
                     else if (players[1].score > players[0].score)
                     {
                         gamestate = gs.P2WIN;
-                        did = true;
                     }
                     else
                     {
                         gamestate = gs.DRAW;
-                        did = true;
                     }
 
-                    if (did)
+                    foreach (obj_t p in particleList)
                     {
-                        foreach (obj_t p in particleList)
-                        {
-                            p.dying = 1;
-                        }
-
-                        screenFading = true;
+                        p.dying = 1;
                     }
+
+                    screenFading = true;
                 }
             }
 
