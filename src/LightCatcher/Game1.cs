@@ -1176,7 +1176,7 @@ namespace LightCatcher
         public void DoSaveGame(StorageDevice device)
         {
             HighScoreListClass list = new HighScoreListClass();
-            HighScoreListClass list2c = new HighScoreListClass();
+            HighScoreListClass list2P = new HighScoreListClass();
             int i;
 
             if (device == null)
@@ -1194,7 +1194,7 @@ namespace LightCatcher
             for (i = 0; i < 9; i++)
             {
                 list.AddHighScore(highScoreList.highScores[i].gamerPic1, highScoreList.highScores[i].gamerTag1, highScoreList.highScores[i].score);
-                list2c.AddHighScore(highScoreList2P.highScores[i].gamerPic1, highScoreList2P.highScores[i].gamerPic2, highScoreList2P.highScores[i].gamerTag1, highScoreList2P.highScores[i].gamerTag2, highScoreList2P.highScores[i].score);
+                list2P.AddHighScore(highScoreList2P.highScores[i].gamerPic1, highScoreList2P.highScores[i].gamerPic2, highScoreList2P.highScores[i].gamerTag1, highScoreList2P.highScores[i].gamerTag2, highScoreList2P.highScores[i].score);
             }
 
 
@@ -1219,7 +1219,7 @@ namespace LightCatcher
 
                 //Serialize settings object
                 XmlSerializer xmlSer2 = new XmlSerializer(typeof(HighScoreListClass));
-                xmlSer2.Serialize(stream, list2c);
+                xmlSer2.Serialize(stream, list2P);
 
                 stream.Close();
             }
@@ -1239,7 +1239,7 @@ namespace LightCatcher
         public bool DoLoadGame(StorageDevice device)
         {
             HighScoreListClass list = new HighScoreListClass();
-            HighScoreListClass list2c = new HighScoreListClass();
+            HighScoreListClass list2P = new HighScoreListClass();
 
             if (device == null)
             {
@@ -1280,7 +1280,7 @@ namespace LightCatcher
 
                 stream = File.Open(filename, FileMode.Open, FileAccess.Read);
                 xmlSer = new XmlSerializer(typeof(HighScoreListClass));
-                list2c = (HighScoreListClass)xmlSer.Deserialize(stream);
+                list2P = (HighScoreListClass)xmlSer.Deserialize(stream);
                 stream.Close();
             }
             catch (InvalidOperationException)
@@ -1296,7 +1296,7 @@ namespace LightCatcher
             // The live tables are replaced only after both files have been read, so a missing
             // second file leaves the tables as they were.
             highScoreList = list;
-            highScoreList2P = list2c;
+            highScoreList2P = list2P;
 
             return true;
         }
@@ -2026,7 +2026,7 @@ namespace LightCatcher
                                     }
                                 }
 
-                                Texture2D add = null;
+                                Texture2D banner = null;
 
 
                                 if (particle.powerup == pu.GRAVITYUP)
@@ -2035,7 +2035,7 @@ namespace LightCatcher
                                     SFXGravity.Play();
                                     players[0].SetVibration(1.0f, 1.0f, 60);
                                     players[1].SetVibration(1.0f, 1.0f, 60);
-                                    add = gravityTextTex;
+                                    banner = gravityTextTex;
                                 }
                                 else if (particle.powerup == pu.LIGHTUP)
                                 {
@@ -2043,13 +2043,13 @@ namespace LightCatcher
                                     SFXThunder.Play();
                                     players[0].SetVibration(1.0f, 1.0f, 120);
                                     players[1].SetVibration(1.0f, 1.0f, 120);
-                                    add = thunderTextTex;
+                                    banner = thunderTextTex;
                                 }
                                 else
                                 {
                                     SFXCatch.Play();
                                     player.SetVibration(0.5f, 0.5f, 10);
-                                    add = lightRainTextTex;
+                                    banner = lightRainTextTex;
                                 }
 
                                
@@ -2057,13 +2057,13 @@ namespace LightCatcher
 
                                 // A banner only appears for powerups. The light-rain texture
                                 // picked for ordinary catches is never shown.
-                                if (add != null && particle.powerup != pu.NONE)
+                                if (banner != null && particle.powerup != pu.NONE)
                                 {
                                     for (int i = 0; i < MAXSCORETEXT; i++)
                                     {
                                         if (!scoreText[i].alive && totScoreText < MAXSCORETEXT)
                                         {
-                                            scoreText[i] = new obj_t(add);
+                                            scoreText[i] = new obj_t(banner);
                                             // The powerup banner enters from the left edge at
                                             // mid-height and moves right at full move speed.
                                             scoreText[i].pos.X = 0;
