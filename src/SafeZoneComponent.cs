@@ -42,21 +42,19 @@ public class SafeZoneComponent : DrawableGameComponent
         Rectangle safe = SafeZone.GetTitleSafeArea(GraphicsDevice, .8f);
         Rectangle fail = SafeZone.GetTitleSafeArea(GraphicsDevice, .9f);
 
-        // Despite the names, row walks the x axis (0..width-1) and col walks the y axis, so the
-        // index is y * width + x in row-major order.
-        for (int row = 0; row < width; row++)
+        for (int x = 0; x < width; x++)
         {
-            for (int col = 0; col < height; col++)
+            for (int y = 0; y < height; y++)
             {
-                int index = col * width + row;
+                int index = y * width + x;
                 // Inside the 80% rectangle is clear, the band between 80% and 90% is translucent
                 // yellow, and everything else is left clear here because the red texture covers
                 // it.
-                safeData[index] = safe.Contains(row, col) ? Color.Transparent :
-                    fail.Contains(row, col) ? new Color(255, 255, 0, 150) : Color.Transparent;
+                safeData[index] = safe.Contains(x, y) ? Color.Transparent :
+                    fail.Contains(x, y) ? new Color(255, 255, 0, 150) : Color.Transparent;
                 // Everything outside the 90% rectangle is translucent red; with alpha 150 of 255
                 // the game shows through both overlays.
-                failData[index] = fail.Contains(row, col) ? Color.Transparent : new Color(255, 0, 0, 150);
+                failData[index] = fail.Contains(x, y) ? Color.Transparent : new Color(255, 0, 0, 150);
             }
         }
 
