@@ -75,7 +75,7 @@ namespace LightCatcher
         /// <returns>Whether the user was able to beat a high score</returns>
         public bool AddHighScore(Texture2D pic, String tag, int points)
         {
-            int lowestScore = 0;                        ///< Indicates which entry in this Class' array has the lowest score
+            int lowestEntry = 0;                        ///< Indicates which entry in this Class' array has the lowest score
             bool change = false;                        ///< Used to test if more comparisons on all entries need to happen.
 
             /// Iterate through the array each time we are adding a new one.
@@ -84,20 +84,20 @@ namespace LightCatcher
             {
                 /// If this element has a lower score or equals the other, that index becomes the new 'lowest index'
                 /// Default score of 0, so an entry with 0 score's index is guaranteed here.
-                if (this.highScores[x].score <= this.highScores[lowestScore].score)
-                    lowestScore = x;
+                if (this.highScores[x].score <= this.highScores[lowestEntry].score)
+                    lowestEntry = x;
             }
 
             /// If there's a high score below what we got to enter, okay, we'll add it individually then.
-            if (this.highScores[lowestScore].score > points)
+            if (this.highScores[lowestEntry].score > points)
             {
                 return false;       // No high score made. We're done here.
             }
 
             /// Input the score and gamertag
-            this.highScores[lowestScore].gamerPic1 = pic;
-            this.highScores[lowestScore].gamerTag1 = tag;
-            this.highScores[lowestScore].score = points;
+            this.highScores[lowestEntry].gamerPic1 = pic;
+            this.highScores[lowestEntry].gamerTag1 = tag;
+            this.highScores[lowestEntry].score = points;
 
             /// Sort the high scores. Keep going until they're all in order.
             do
@@ -133,7 +133,7 @@ namespace LightCatcher
         /// <returns>Whether an entry was made or not</returns>
         public bool AddHighScore(Texture2D pic1, Texture2D pic2, String tag1, String tag2, int points)
         {
-            int lowestScore = 0;                        ///< Indicates which entry in this Class' array has the lowest score
+            int lowestEntry = 0;                        ///< Indicates which entry in this Class' array has the lowest score
             bool change = false;                        ///< Used to test if more comparisons on all entries need to happen.
 
             /// Iterate through the array each time we are adding a new one.
@@ -142,23 +142,23 @@ namespace LightCatcher
             {
                 /// If this element has a lower score or equals the other, that index becomes the new 'lowest index'
                 /// Default score of 0, so an entry with 0 score's index is guaranteed here.
-                if (highScores[x].score <= highScores[lowestScore].score)
-                    lowestScore = x;
+                if (highScores[x].score <= highScores[lowestEntry].score)
+                    lowestEntry = x;
             }
 
 
             /// If there's a high score below what we got to enter, okay, we'll add it individually then.
-            if (highScores[lowestScore].score > points)
+            if (highScores[lowestEntry].score > points)
             {
                 return false;   // No high score made, we're done here.
             }
 
             /// Input the score and gamertags for both players
-            highScores[lowestScore].gamerPic1 = pic1;
-            highScores[lowestScore].gamerTag1 = tag1;
-            highScores[lowestScore].gamerPic2 = pic2;
-            highScores[lowestScore].gamerTag2 = tag2;
-            highScores[lowestScore].score = points;
+            highScores[lowestEntry].gamerPic1 = pic1;
+            highScores[lowestEntry].gamerTag1 = tag1;
+            highScores[lowestEntry].gamerPic2 = pic2;
+            highScores[lowestEntry].gamerTag2 = tag2;
+            highScores[lowestEntry].score = points;
 
             /// Sort the high scores. Keep going until they're all in order.
             do
@@ -199,7 +199,7 @@ namespace LightCatcher
             /// Padding for the high score page
             int startX = 96;
             int startY = 140;
-            int endY = 65;
+            int rowSpacing = 65;
             int padding = 24;
 
             /// Standard printing for 1-player mode
@@ -211,7 +211,7 @@ namespace LightCatcher
                     if (this.highScores[x].gamerTag1 != null)
                     {
                         draw = this.highScores[x].gamerTag1;
-                        spriteBatch.DrawString(font, draw, new Vector2(startX + padding, ((x * endY) + startY) - padding),
+                        spriteBatch.DrawString(font, draw, new Vector2(startX + padding, ((x * rowSpacing) + startY) - padding),
                                                new Color(220, 0, 0));
                     }
 
@@ -220,7 +220,7 @@ namespace LightCatcher
                     // Scores are right-aligned to x 1160 (1280 - 96 - 64 + 24), assuming a 1280
                     // pixel wide screen; PadLeft gives eight digits, so 1500 shows as 00001500.
                     spriteBatch.DrawString(font, draw, new Vector2(1280 - startX - 64 - font.MeasureString(draw).X + padding,
-                                           ((x * endY) + startY) - padding), Color.LightGray);
+                                           ((x * rowSpacing) + startY) - padding), Color.LightGray);
                 }
             }
             /// 2-player mode drawing
@@ -233,21 +233,21 @@ namespace LightCatcher
                     {
                         String dash = "+";
                         draw = this.highScores[x].gamerTag1;
-                        spriteBatch.DrawString(font, draw, new Vector2(startX + padding, ((x * endY) + startY) - padding),
+                        spriteBatch.DrawString(font, draw, new Vector2(startX + padding, ((x * rowSpacing) + startY) - padding),
                                                new Color(220, 0, 0));
                         // The plus sign sits 10 pixels after the first tag, and the second tag
                         // another 10 pixels after the sign.
                         spriteBatch.DrawString(font, dash, new Vector2(startX + padding + font.MeasureString(draw).X + 10,
-                                               ((x * endY) + startY) - padding), Color.LightGray);
+                                               ((x * rowSpacing) + startY) - padding), Color.LightGray);
                         String tag = this.highScores[x].gamerTag2;
                         spriteBatch.DrawString(font, tag, new Vector2(startX + padding + font.MeasureString(draw).X + font.MeasureString(dash).X + 20,
-                                               ((x * endY) + startY) - padding), new Color(0, 0, 220));
+                                               ((x * rowSpacing) + startY) - padding), new Color(0, 0, 220));
                     }
 
                     /// Always draw the score
                     draw = this.highScores[x].score.ToString().PadLeft(8, '0');
                     spriteBatch.DrawString(font, draw, new Vector2(1280 - startX - 64 - font.MeasureString(draw).X + padding,
-                                           ((x * endY) + startY) - padding), Color.LightGray);
+                                           ((x * rowSpacing) + startY) - padding), Color.LightGray);
                 }
             }
         }
